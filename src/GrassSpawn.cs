@@ -281,6 +281,7 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 				catch (Exception)
 				{
 				}
+				process.Dispose();
 			}
 			// The launcher must be running on every pass, not only the first.
 			if (!launcherFound)
