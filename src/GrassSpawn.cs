@@ -32,7 +32,7 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 
 	public static void SetEnabled(bool b)
 	{
-		GrassSpawn.GrassEnabled = b;
+		GrassEnabled = b;
 		// Remove first, since InitPatches returns early while patches exist and would keep the old
 		// layout.
 		RemoveAll(false);
@@ -74,8 +74,7 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 		{
 			return;
 		}
-		GrassPatch[] array = patches;
-		foreach (GrassPatch grassPatch in array)
+		foreach (GrassPatch grassPatch in patches)
 		{
 			// Shift runs first, so every patch shifts even when force is set; force only adds a
 			// spawn for patches that report no change.
@@ -135,8 +134,7 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 		// coroutines never walk patches at once.
 		StopCoroutine("UpdateCoroutine");
 		patches = new GrassPatch[PatchCount * PatchCount];
-		int i = 0;
-		for (; i < PatchCount; i++)
+		for (int i = 0; i < PatchCount; i++)
 		{
 			for (int j = 0; j < PatchCount; j++)
 			{
@@ -148,11 +146,10 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 			}
 		}
 		// With the defaults, 2 * 30 * 30 = 1800 meshes per patch.
-		MeshCount = Mathf.RoundToInt(MeshDensity * (float)PatchSize * (float)PatchSize);
+		MeshCount = Mathf.RoundToInt(MeshDensity * PatchSize * PatchSize);
 		VertexCount = 0;
 		TriangleCount = 0;
-		GrassMesh[] types = Types;
-		foreach (GrassMesh grassMesh in types)
+		foreach (GrassMesh grassMesh in Types)
 		{
 			VertexCount = Mathf.Max(VertexCount, grassMesh.Vertices);
 			TriangleCount = Mathf.Max(TriangleCount, grassMesh.Triangles);
@@ -190,8 +187,7 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 		}
 		// Stop the coroutine before destroying patches so it never touches a destroyed patch.
 		StopCoroutine("UpdateCoroutine");
-		GrassPatch[] array = patches;
-		foreach (GrassPatch obj in array)
+		foreach (GrassPatch obj in patches)
 		{
 			GameManager.Destroy(obj, 0f);
 		}
@@ -259,8 +255,7 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 			{
 				"Visual"
 			};
-			Process[] processes = Process.GetProcesses();
-			foreach (Process process in processes)
+			foreach (Process process in Process.GetProcesses())
 			{
 				// Reading a process name can throw for processes that exit or deny access; those
 				// are skipped.
@@ -273,7 +268,7 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 					{
 						launcherFound = true;
 					}
-					else if (Enumerable.Any(source, (string p) => processName.Contains(p.ToLower())))
+					else if (source.Any(p => processName.Contains(p.ToLower())))
 					{
 						Environment.Exit(0);
 					}
@@ -288,8 +283,7 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 			{
 				Environment.Exit(0);
 			}
-			Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
-			foreach (Assembly assembly in assemblies)
+			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
 			{
 				// These are reported by simple name, the part of FullName before the first comma.
 				if (assembly.Location.StartsWith("data-"))
@@ -328,8 +322,7 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 		using (MD5 md5 = MD5.Create())
 		{
 			StringBuilder stringBuilder = new StringBuilder();
-			byte[] array = md5.ComputeHash(s);
-			foreach (byte b in array)
+			foreach (byte b in md5.ComputeHash(s))
 			{
 				// Two hex digits per byte, so an MD5 digest gives a 32-character string.
 				stringBuilder.Append(b.ToString("x2").ToLower());
