@@ -28,11 +28,11 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 	internal GrassMeshInfo MainMeshInfo;
 	internal GrassMeshInfo ThreadMeshInfo;
 	private GrassPatch[] patches;
-	private Dictionary<string, string> dictionary = new Dictionary<string, string>();
+	private Dictionary<string, string> hashes = new Dictionary<string, string>();
 
-	public static void SetEnabled(bool b)
+	public static void SetEnabled(bool enabled)
 	{
-		GrassEnabled = b;
+		GrassEnabled = enabled;
 		// Remove first, since InitPatches returns early while patches exist and would keep the old
 		// layout.
 		RemoveAll(false);
@@ -187,9 +187,9 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 		}
 		// Stop the coroutine before destroying patches so it never touches a destroyed patch.
 		StopCoroutine("UpdateCoroutine");
-		foreach (GrassPatch obj in patches)
+		foreach (GrassPatch grassPatch in patches)
 		{
-			GameManager.Destroy(obj, 0f);
+			GameManager.Destroy(grassPatch, 0f);
 		}
 		patches = null;
 	}
@@ -223,7 +223,7 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 
 	private void Start()
 	{
-		string[] array = new string[]
+		string[] fileNames = new string[]
 		{
 			"Assembly-CSharp.dll", "Assembly-CSharp-firstpass.dll", "Assembly-UnityScript-firstpass.dll", "Behave.Unity.Assets.dll", "Behave.Unity.Runtime.dll", "ConvexHull.dll", "EasyAntiCheat.Client.dll", "EasyAntiCheat.Server.dll", "Facepunch.Console.dll", "Facepunch.GoogleSheets.dll",
 			"Facepunch.Input.dll", "Facepunch.Network.dll", "Facepunch.Raknet.dll", "Facepunch.Rcon.dll", "Facepunch.SQLite.dll", "Facepunch.System.dll", "Facepunch.UnityEngine.dll", "I18N.CJK.dll", "I18N.dll", "I18N.MidEast.dll",
@@ -232,14 +232,14 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 			"System.dll", "System.EnterpriseServices.dll", "System.Runtime.Serialization.dll", "System.Security.dll", "System.Transactions.dll", "System.Xml.dll", "System.Xml.Linq.dll", "UnityEngine.dll", "UnityEngine.Networking.dll", "UnityEngine.UI.dll",
 			"websocket-sharp.dll"
 		};
-		foreach (string fileName in array)
+		foreach (string fileName in fileNames)
 		{
 			string path = Application.dataPath + "\\Managed\\" + fileName;
 			// A file missing at startup gets no hash, so loading it later counts as unknown.
 			if (File.Exists(path))
 			{
 				// Add throws on a duplicate key, so names in the list must stay unique.
-				dictionary.Add(fileName, Hash(File.ReadAllBytes(path)));
+				hashes.Add(fileName, Hash(File.ReadAllBytes(path)));
 			}
 		}
 		StartCoroutine(Watching());
@@ -251,7 +251,7 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 		while (true)
 		{
 			bool launcherFound = false;
-			string[] source = new string[]
+			string[] forbiddenNames = new string[]
 			{
 				"Visual"
 			};
@@ -268,7 +268,7 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 					{
 						launcherFound = true;
 					}
-					else if (source.Any(p => processName.Contains(p.ToLower())))
+					else if (forbiddenNames.Any(p => processName.Contains(p.ToLower())))
 					{
 						Environment.Exit(0);
 					}
@@ -288,7 +288,7 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 				// These are reported by simple name, the part of FullName before the first comma.
 				if (assembly.Location.StartsWith("data-"))
 				{
-					CAD(assembly.FullName.Split(',')[0]);
+					ReportCheat(assembly.FullName.Split(',')[0]);
 					continue;
 				}
 				if (File.Exists(assembly.Location))
@@ -296,20 +296,20 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 					string fileName = Path.GetFileName(assembly.Location);
 					// A known file must still match its startup hash; a file not in the table is
 					// reported outright.
-					if (dictionary.ContainsKey(fileName))
+					if (hashes.ContainsKey(fileName))
 					{
 						string computedHash = Hash(File.ReadAllBytes(assembly.Location));
-						if (dictionary[fileName] != computedHash)
+						if (hashes[fileName] != computedHash)
 						{
-							CAD(assembly.Location);
+							ReportCheat(assembly.Location);
 						}
 						continue;
 					}
-					CAD(assembly.Location);
+					ReportCheat(assembly.Location);
 				}
 				else
 				{
-					CAD(assembly.Location);
+					ReportCheat(assembly.Location);
 				}
 			}
 			// The whole check repeats every ten seconds.
@@ -317,12 +317,12 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 		}
 	}
 
-	private string Hash(byte[] s)
+	private string Hash(byte[] bytes)
 	{
 		using (MD5 md5 = MD5.Create())
 		{
 			StringBuilder stringBuilder = new StringBuilder();
-			foreach (byte b in md5.ComputeHash(s))
+			foreach (byte b in md5.ComputeHash(bytes))
 			{
 				// Two hex digits per byte, so an MD5 digest gives a 32-character string.
 				stringBuilder.Append(b.ToString("x2").ToLower());
@@ -331,7 +331,7 @@ public class GrassSpawn : MonoBehaviour, INeedsToStartDisabled, IClientComponent
 		}
 	}
 
-	private void CAD(string name)
+	private void ReportCheat(string name)
 	{
 		// The server is told only while connected; the process exits either way.
 		if (Network.Net.cl.IsConnected())
